@@ -38,7 +38,7 @@ namespace BranoMex.Oxygene.Aspects.Tests
       lAttribute.HandleImplementation(fServices, lProperty, fGetter, fSetter);
 
       Assert.Equal("Monobjc.ObjectiveCMessageAttribute(caption)", fGetter.Attributes[0].ToString());
-      Assert.Equal("Monobjc.ObjectiveCMessageAttribute(setCaption)", fSetter.Attributes[0].ToString());
+      Assert.Equal("Monobjc.ObjectiveCMessageAttribute(setCaption:)", fSetter.Attributes[0].ToString());
       Assert.True(fGetter.Visibility == Visibility.Public && fSetter.Visibility == Visibility.Public);
       Assert.Equal(new[] { "warning: Getter for property \"Caption\" is not public. Promoting.",
         "warning: Setter for property \"Caption\" is not public. Promoting." }, fServices.Messages);
@@ -47,11 +47,13 @@ namespace BranoMex.Oxygene.Aspects.Tests
     }
 
     [Fact]
-    public void ObjectiveCPropertyPublishesAReadOnlyPropertyUnderItsOwnName()
+    public void ObjectiveCPropertyPublishesALoneAccessorUnderItsOwnName()
     {
       new ObjectiveCPropertyAttribute().HandleInterface(fServices, Property(null));
+      fGetter = null;
+      new ObjectiveCPropertyAttribute().HandleInterface(fServices, Property(fSetter));
 
-      Assert.Equal("Monobjc.ObjectiveCMessageAttribute(title)", fGetter.Attributes[0].ToString());
+      Assert.Equal("Monobjc.ObjectiveCMessageAttribute(setTitle:)", fSetter.Attributes[0].ToString());
     }
 
     [Fact]

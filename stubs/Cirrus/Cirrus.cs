@@ -24,7 +24,7 @@ namespace BranoMex.Oxygene.Cirrus
     void EmitWarning(object aPosition, string aMessage);
   }
 
-  public interface ITypeReference { string Name { get; } bool IsAssignableTo(ITypeReference aType); }
+  public interface ITypeReference { bool IsAssignableTo(ITypeReference aType); }
 
   public interface IProperty { string Name { get; } TypeDefinition Owner { get; } }
 

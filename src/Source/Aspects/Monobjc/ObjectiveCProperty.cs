@@ -46,17 +46,20 @@ namespace BranoMex.Oxygene.Aspects.Monobjc
       var lOthers = lName.Substring(1);
 
       var lReadName = lFirst.ToString().ToLower() + lOthers;
-      var lWriteName = "set" + lFirst.ToString().ToUpper() + lOthers;
+      var lWriteName = "set" + lFirst.ToString().ToUpper() + lOthers + ":";
 
       var lGetter = aProperty.ReadMethod;
-      if (lGetter.Visibility != Visibility.Public)
+      if (lGetter != null)
       {
-        Services.EmitWarning(String.Format("Getter for property \"{0}\" is not public. Promoting.", lName));
-        lGetter.Visibility = Visibility.Public;
+        if (lGetter.Visibility != Visibility.Public)
+        {
+          Services.EmitWarning(String.Format("Getter for property \"{0}\" is not public. Promoting.", lName));
+          lGetter.Visibility = Visibility.Public;
+        }
+        var lAttribute = lGetter.AddAttribute();
+        lAttribute.Type = Services.GetType("Monobjc.ObjectiveCMessageAttribute");
+        lAttribute.AddParameter(lReadName);
       }
-      var lAttribute = lGetter.AddAttribute();
-      lAttribute.Type = Services.GetType("Monobjc.ObjectiveCMessageAttribute");
-      lAttribute.AddParameter(lReadName);
 
       var lSetter = aProperty.WriteMethod;
       if (lSetter != null)
@@ -66,7 +69,7 @@ namespace BranoMex.Oxygene.Aspects.Monobjc
           Services.EmitWarning(null, String.Format("Setter for property \"{0}\" is not public. Promoting.", lName));
           lSetter.Visibility = Visibility.Public;
         }
-        lAttribute = lSetter.AddAttribute();
+        var lAttribute = lSetter.AddAttribute();
         lAttribute.Type = Services.GetType("Monobjc.ObjectiveCMessageAttribute");
         lAttribute.AddParameter(lWriteName);
       }
