@@ -9,7 +9,7 @@ namespace BranoMex.Oxygene.Aspects.Monobjc
   {
     private string fName;
 
-    private bool CheckOwner(IServices Services, IProperty aProperty, bool aEmitMEssage)
+    private bool CheckOwner(IServices Services, IProperty aProperty, bool aEmitMessage)
     {
       ITypeReference lNSObject = Services.GetType("Monobjc.Cocoa.NSObject");
       if (lNSObject == null)
@@ -20,7 +20,7 @@ namespace BranoMex.Oxygene.Aspects.Monobjc
 
       if (!aProperty.Owner.IsAssignableTo(lNSObject))
       {
-        if (aEmitMEssage)
+        if (aEmitMessage)
           Services.EmitError(null, String.Format("Cannot publish property \"{0}\", as class \"{1}\" does not descend from NSObject.", aProperty.Name, aProperty.Owner.Name));
         return false;
       }
