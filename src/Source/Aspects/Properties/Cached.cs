@@ -46,11 +46,11 @@ namespace BranoMex.Oxygene.Aspects
         lFieldSetValue = new StaticValue(aProperty.Owner.GetSelfType(), lFieldSet);
 
       var lAssignment = new AssignmentStatement(lField, lValue);
-      Value lSelfField;
+      Value lLockValue;
       if (aProperty.Static)
-        lSelfField = new TypeOfValue(aProperty.Owner.GetSelfType());
+        lLockValue = new TypeOfValue(aProperty.Owner.GetSelfType());
       else
-        lSelfField = new SelfValue();
+        lLockValue = new SelfValue();
 
       AspectsHelper.SetBody(aRead, Services, delegate (IServices aContext, IMethodDefinition aMethod)
         {
@@ -59,7 +59,7 @@ namespace BranoMex.Oxygene.Aspects
               new BeginStatement(
                 new BeginStatement(
                   new LockingStatement(
-                    lSelfField,
+                    lLockValue,
                     new BeginStatement(
                       new BeginStatement(
                         new IfStatement(new UnaryValue(lFieldSetValue, UnaryOperator.Not, aMethod.GetContextType("System.Boolean")),
