@@ -16,7 +16,7 @@ namespace BranoMex.Oxygene.Aspects.Properties
     private static CultureInfo resourceCulture;
 
     [SuppressMessage("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
-    private protected Resources()
+    internal Resources()
     {
     }
 
